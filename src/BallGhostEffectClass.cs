@@ -10,7 +10,7 @@ public class BallGhostEffectClass : MonoBehaviour
     [SerializeField] Vector3 Offset = new Vector3(0f, 33f, 0f);
     Vector3 tempPosition;
     [SerializeField] Vector3 LocalScale = new Vector3(1f, 1f, 0f);
-    [SerializeField] Color defaultColor = new Color(112f, 214f, 214f, 125f);
+    [SerializeField] Color defaultColor = new Color32(112, 214, 214, 125);
     Color invisibleColor;
     SpriteRenderer renderer;
     SpriteRenderer sr;

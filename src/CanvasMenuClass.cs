@@ -130,9 +130,8 @@ public class CanvasMenuClass : MonoBehaviour
 
         sResolution = null;
 
-        // Only display type 3 requests windowed here; setDisplayType never stores values above 2
-        // through setFullScreenMode's cases.
-        if (getDisplayTypeValue() != 3)
+        // The windowed display type (2) asks for a window; every other type asks for full screen.
+        if (getDisplayTypeValue() != 2)
         {
             Screen.SetResolution(setResolution.width, setResolution.height, true, setResolution.refreshRate);
         }

@@ -13,11 +13,10 @@ using UnityEngine.EventSystems;
 public class PlayerClass : MonoBehaviour
 {
     /// <summary>
-    /// Color components here are passed straight to the Color constructor, which expects values in
-    /// the 0 to 1 range, so values above 1 saturate rather than map to 0 to 255.
+    /// Given as a Color32, so the components are 0 to 255 and the tint stays translucent.
     /// </summary>
     [field: SerializeField]
-    Color onVJoyMovementColor = new Color(203, 150, 98, 67);
+    Color onVJoyMovementColor = new Color32(203, 150, 98, 67);
 
     [field: SerializeField]
     float speed = 22.67f;
@@ -230,18 +229,19 @@ public class PlayerClass : MonoBehaviour
     private bool DefaultMoving()
     {
         // Only partial axis values go through the dead zone; full values of -1, 0 and 1 pass
-        // unchanged.
-        if(movementInput != 0 && movementInput > -1f && movementInput < 1f)
+        // unchanged. The input itself is kept, so each step applies it once to the given value.
+        float movement = movementInput;
+        if(movement != 0 && movement > -1f && movement < 1f)
         {
-            movementInput = CalculatingDeadZoneValue(movementInput);         
+            movement = CalculatingDeadZoneValue(movement);         
         }
 
         // Vertical velocity is kept so horizontal input never cancels a jump or fall.
-        rb.velocity = new Vector2(movementInput * speed, rb.velocity.y);
+        rb.velocity = new Vector2(movement * speed, rb.velocity.y);
 
         if (bIsOnGround && !bIsLanding)
         {
-            if (movementInput == 0)
+            if (movement == 0)
             {
                 ChangeAnimationState(animator, PLAYER_IDLE);
                 ChangeAnimationState(shadow_animator, SHADOW_IDLE);

@@ -46,7 +46,7 @@ public class TimerClass : MonoBehaviour
             if ((currentSeconds -= Time.deltaTime) <= 0)
             {
                 // Writes "00:00" only once; after that, text above the final minute is no longer
-                // refreshed until the object restarts.
+                // refreshed until ResetTimer.
                 if(runTimerTextToZero)
                 {
                     timerText.text = TimeSpan.FromSeconds(0).ToString(Format);
@@ -96,11 +96,11 @@ public class TimerClass : MonoBehaviour
     public void StartTimer() { timerIsCounting = true; }
     public void StopTimer() { timerIsCounting = false; }
     /// <summary>
-    /// Does not change whether the timer is counting, and the one-time zero text flag stays
-    /// cleared.
+    /// Does not change whether the timer is counting; the text counts down again.
     /// </summary>
     public void ResetTimer() 
     { 
+        runTimerTextToZero = true;
         currentSeconds = timerDefault;
         timerText.color = defaultColor;
         timerText.text = TimeSpan.FromSeconds(currentSeconds).ToString(Format);
