@@ -210,9 +210,10 @@ public static class Program
         }
     }
 
-    /// <summary>The screen: visible texts, images and sprites, bodies, controls and agents.</summary>
+    /// <summary>The screen: its mode, then visible texts, images and sprites, bodies, controls and agents.</summary>
     static void Show()
     {
+        Console.WriteLine("screen " + Screen.currentResolution + " " + Screen.fullScreenMode);
         foreach (var o in Engine.Objects.Where(o => o.activeInHierarchy))
         {
             string at = " at " + Pair(o.transform.position) + " ";

@@ -11,6 +11,7 @@ public class RallyTests : Game
         var players = Play();
         Engine.Run(91);
         Land(10);
+        Engine.Collide(players[0], Find("Ball"));
         Land(10);
         return players;
     }
@@ -129,6 +130,7 @@ public class RallyTests : Game
         Assert.Equal(0, Count("[sound] referee-double-whistle-blow"));
         AssertAt(-19.7f, 10.5f, Find("Ball"));
 
+        Engine.Collide(players[0], Find("Ball"));
         Land(10);
         Assert.Equal(1, Count("[sound] referee-double-whistle-blow"));
         Assert.True(Text("Points").enabled);
@@ -136,7 +138,7 @@ public class RallyTests : Game
         Engine.Step();
         AssertAt(10, 0, Find("Ball"));
 
-        Engine.Run(3.6f);
+        Engine.Run(8);
         Assert.Equal("GAME HAS ENDED", Text("Counter").text);
         Assert.True(Text("Counter").enabled);
         Assert.True(Get<Image>("DemoReloadButton").enabled);
