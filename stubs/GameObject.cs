@@ -65,7 +65,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
         public Transform transform { get; private set; }
-        public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
@@ -86,7 +85,7 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        public Component AddComponent(Type type)
+        Component AddComponent(Type type)
         {
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
