@@ -84,6 +84,16 @@ public abstract class Game : IDisposable
         player.SendMessage(action, new InputAction.CallbackContext(value, phase));
     }
 
+    /// <summary>Runs each span, then checks the counter's text.</summary>
+    protected static void AssertCounter(params (float seconds, string text)[] spans)
+    {
+        foreach (var (seconds, text) in spans)
+        {
+            Engine.Run(seconds);
+            Assert.Equal(text, Text("Counter").text);
+        }
+    }
+
     protected static void AssertAt(float x, float y, GameObject o)
     {
         Assert.Equal(x, o.transform.position.x, 2);

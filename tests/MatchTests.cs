@@ -54,21 +54,11 @@ public class MatchTests : Game
     public void CountdownTipsOffTheBallAndStartsTheClock()
     {
         Join();
-        var counter = Text("Counter");
-        Engine.Run(1.9f);
-        Assert.Equal("GET READY", counter.text);
-        Engine.Run(0.2f);
-        Assert.Equal("IN", counter.text);
-        Engine.Run(0.4f);
-        Assert.Equal("3", counter.text);
-        Engine.Run(1);
-        Assert.Equal("2", counter.text);
-        Engine.Run(1);
-        Assert.Equal("1", counter.text);
+        AssertCounter((1.9f, "GET READY"), (0.2f, "IN"), (0.4f, "3"), (1, "2"), (1, "1"));
         output.GetStringBuilder().Clear();
         Engine.Run(1);
 
-        Assert.False(counter.enabled);
+        Assert.False(Text("Counter").enabled);
         var ball = Find("Ball");
         Assert.InRange(ball.transform.position.x, -1f, 1f);
         Assert.Equal(32f, ball.transform.position.y);

@@ -38,17 +38,9 @@ public class RallyTests : Game
         AssertAt(-19.7f, 10.5f, ball);
         Assert.Equal(0f, body.gravityScale);
         Assert.Equal(0f, body.angularVelocity);
-        var counter = Text("Counter");
-        Engine.Run(4.1f);
-        Assert.Equal("PLAY THE BALL", counter.text);
-        Engine.Run(3);
-        Assert.Equal("3", counter.text);
+        AssertCounter((4.1f, "PLAY THE BALL"), (3, "3"), (1, "2"), (1, "1"));
         Engine.Run(1);
-        Assert.Equal("2", counter.text);
-        Engine.Run(1);
-        Assert.Equal("1", counter.text);
-        Engine.Run(1);
-        Assert.False(counter.enabled);
+        Assert.False(Text("Counter").enabled);
         Assert.Equal(1f, body.gravityScale);
     }
 
