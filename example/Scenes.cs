@@ -59,7 +59,6 @@ public static class Scenes
         var joining = Make("PlayerInputManager", manager, 0, 0, typeof(PlayerInputManagerClass), typeof(PlayerInputManager));
         var inputManager = joining.GetComponent<PlayerInputManager>();
         inputManager.maxPlayerCount = 2;
-        inputManager.playerPrefab = prefab;
         inputManager.playerJoinedEvent.AddListener(joining.GetComponent<PlayerInputManagerClass>().PlayerJoined);
         Set(joining.GetComponent<PlayerInputManagerClass>(), "playerPrefab", prefab);
 

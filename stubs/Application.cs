@@ -58,8 +58,8 @@ namespace UnityEngine
             Reset();
         }
 
-        /// <summary>The display's modes; the host may set others.</summary>
-        public static Resolution[] resolutions { get; set; }
+        /// <summary>The display's modes.</summary>
+        public static Resolution[] resolutions { get; private set; }
         public static Resolution currentResolution { get; private set; }
         public static FullScreenMode fullScreenMode { get; set; }
 

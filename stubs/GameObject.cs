@@ -117,11 +117,12 @@ namespace UnityEngine
             return components.OfType<T>().FirstOrDefault();
         }
 
-        /// <summary>Calls the method on each behaviour that has it, the value converted to its parameter type.</summary>
+        /// <summary>Calls the method on each behaviour that has it, the value converted to its parameter type;
+        /// an object not active in the hierarchy receives nothing.</summary>
         public void SendMessage(string methodName, object value = null)
         {
             bool received = false;
-            foreach (var b in components.OfType<MonoBehaviour>().ToList())
+            foreach (var b in components.OfType<MonoBehaviour>().Where(b => activeInHierarchy).ToList())
             {
                 var method = Engine.Method(b.GetType(), methodName);
                 if (method == null)

@@ -9,8 +9,7 @@ namespace UnityEngine.InputSystem
 {
     public enum Key
     {
-        None, Space, Enter, Escape, LeftArrow, RightArrow, UpArrow, DownArrow,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+        None, UpArrow, LeftArrow, RightArrow, A, D, W, O
     }
 
     public class ButtonControl
@@ -120,7 +119,6 @@ namespace UnityEngine.InputSystem
     {
         internal static PlayerInputManager instance;
 
-        public GameObject playerPrefab { get; set; }
         public int maxPlayerCount { get; set; } = -1;
         public int playerCount { get; private set; }
         public bool joiningEnabled { get; private set; }

@@ -25,10 +25,10 @@ namespace TMPro
                 this.text = text;
             }
 
-            public string text { get; set; }
+            public string text { get; }
         }
 
-        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public List<OptionData> options { get; } = new List<OptionData>();
 
         /// <summary>The selected option; -1 selects none.</summary>
         public int value { get; set; }

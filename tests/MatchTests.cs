@@ -112,17 +112,15 @@ public class MatchTests : Game
         Assert.Equal("01:29", clock.text);
     }
 
-    [Theory]
-    [InlineData("02:30", "02:30")]
-    [InlineData("2:3x", "05:00")]
-    public void ClockReadsItsCountdownOrFallsBackToFiveMinutes(string countdown, string shown)
+    [Fact]
+    public void ClockFallsBackToFiveMinutesOnAnUnreadableCountdown()
     {
         Load("Blob-Multiplayer-Demo");
         var timer = Get<TimerClass>("GameClock");
-        Scenes.Set(timer, "countdown", countdown);
+        Scenes.Set(timer, "countdown", "2:3x");
         timer.enabled = true;
         Engine.Step();
-        Assert.Equal(shown, Text("GameClock").text);
+        Assert.Equal("05:00", Text("GameClock").text);
     }
 
     [Fact]

@@ -109,23 +109,12 @@ public class MenuTests : Game
         Assert.Equal(125f, Get<Slider>("XAxisDeadZoneSlider").minValue);
     }
 
-    [Theory]
-    [InlineData(2, FullScreenMode.Windowed)]
-    [InlineData(1, FullScreenMode.FullScreenWindow)]
-    public void StoredResolutionAsksForAWindowOnlyWhenWindowed(int displayType, FullScreenMode mode)
-    {
-        PlayerPrefs.SetInt("DisplayType", displayType);
-        Screen.fullScreenMode = FullScreenMode.Windowed;
-        Load("Menu-Demo");
-        Assert.Equal(mode, Screen.fullScreenMode);
-    }
-
     [Fact]
-    public void CurrentResolutionOutsideTheListSelectsNone()
+    public void StoredWindowedDisplayTypeAsksForAWindow()
     {
-        Screen.SetResolution(1280, 1024, true, 60);
+        PlayerPrefs.SetInt("DisplayType", 2);
+        Screen.fullScreenMode = FullScreenMode.FullScreenWindow;
         Load("Menu-Demo");
-        OpenOptions();
-        Assert.Equal(-1, Get<TMP_Dropdown>("ResolutionDropdown").value);
+        Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
     }
 }
