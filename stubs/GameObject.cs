@@ -122,7 +122,8 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value = null)
         {
             bool received = false;
-            foreach (var b in components.OfType<MonoBehaviour>().Where(b => activeInHierarchy).ToList())
+            var receivers = activeInHierarchy ? components.OfType<MonoBehaviour>().ToList() : new List<MonoBehaviour>();
+            foreach (var b in receivers)
             {
                 var method = Engine.Method(b.GetType(), methodName);
                 if (method == null)
