@@ -36,18 +36,23 @@ public static class Scenes
         Make("MainMenu", canvas, 0, 0, typeof(MainMenuClass));
 
         var options = Make("OptionsMenu", canvas, 0, 0, typeof(OptionsMenuClass));
-        Set(options.GetComponent<OptionsMenuClass>(), "defaultXAxisSensitivity", 1.5f);
-        Set(options.GetComponent<OptionsMenuClass>(), "defaultXAxisDeadZone", 0.2f);
-        Make("XAxisSensitivitySlider", options, 0, 200, typeof(Slider));
+        var optionsMenu = options.GetComponent<OptionsMenuClass>();
+        Set(optionsMenu, "defaultXAxisSensitivity", 1.5f);
+        Set(optionsMenu, "defaultXAxisDeadZone", 0.2f);
+        Make("XAxisSensitivitySlider", options, 0, 200, typeof(Slider)).GetComponent<Slider>()
+            .onValueChanged.AddListener(optionsMenu.xAxisSensitivityOnSliderValueChanged);
         Make("XAxisSensitivitySliderValue", options, 300, 200, typeof(TextMeshProUGUI));
-        Make("XAxisDeadZoneSlider", options, 0, 100, typeof(Slider));
+        Make("XAxisDeadZoneSlider", options, 0, 100, typeof(Slider)).GetComponent<Slider>()
+            .onValueChanged.AddListener(optionsMenu.xAxisDeadZoneOnSliderValueChanged);
         Make("XAxisDeadZoneSliderValue", options, 300, 100, typeof(TextMeshProUGUI));
         var display = Make("DisplayDropdown", options, 0, 0, typeof(TMP_Dropdown)).GetComponent<TMP_Dropdown>();
         foreach (var type in new[] { "Exclusive", "Borderless", "Windowed" })
         {
             display.options.Add(new TMP_Dropdown.OptionData(type));
         }
-        Make("ResolutionDropdown", options, 0, -100, typeof(TMP_Dropdown));
+        display.onValueChanged.AddListener(optionsMenu.DisplayDropdownValueChanged);
+        Make("ResolutionDropdown", options, 0, -100, typeof(TMP_Dropdown)).GetComponent<TMP_Dropdown>()
+            .onValueChanged.AddListener(optionsMenu.ResolutionDropdownValueChanged);
         options.SetActive(false);
     }
 

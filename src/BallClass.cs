@@ -435,6 +435,8 @@ public class BallClass : MonoBehaviour
             loggedPlayerCollisions.Add(Time.time, collision.collider.gameObject);
         } else
         {
+            // Ended early, so its timed end must not end the next listener.
+            CancelInvoke("EndVelocityListener");
             EndVelocityListener();
         }
 

@@ -263,6 +263,7 @@ public class GameManagerClass : MonoBehaviour
         {
             gameClock.ResetTimer();
 
+            gameStarted = false;
             timeisUp = false;
             iGameHasEnded = 0;
 

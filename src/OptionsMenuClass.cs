@@ -115,12 +115,14 @@ public class OptionsMenuClass : MonoBehaviour
     private void UpdateXAxisDeadZoneValue()
     {
         xAxisDeadZoneSlider = GameObject.Find("XAxisDeadZoneSlider").GetComponent<Slider>();
+        // Read before the minimum is raised, since a clamped slider stores its new value.
+        float xAxisDeadZone = PlayerPrefs.GetFloat("xAxisDeadZone");
         if (Gamepad.current != null)
         {
             // Keeps the slider from going below the Input System's minimum dead zone.
             xAxisDeadZoneSlider.minValue = InputSystem.settings.defaultDeadzoneMin * 1000;
         }
-        xAxisDeadZoneSlider.value = PlayerPrefs.GetFloat("xAxisDeadZone") * 1000;
+        xAxisDeadZoneSlider.value = xAxisDeadZone * 1000;
     }
 
     public void DisplayDropdownValueChanged(int value)
@@ -148,8 +150,13 @@ public class OptionsMenuClass : MonoBehaviour
             resolutionDropdown.options.Add(new TMP_Dropdown.OptionData(res.ToString()));
         }
 
-        // Gives -1 if the current resolution was filtered out of the list.
-        resolutionDropdown.value = resolutionDropdown.options.FindIndex(o => string.Equals(o.text, Screen.currentResolution.ToString()));
+        // Gives -1 if the current resolution was filtered out of the list; then the selection is left
+        // as it is, so the screen keeps its resolution.
+        int currentResolutionIndex = resolutionDropdown.options.FindIndex(o => string.Equals(o.text, Screen.currentResolution.ToString()));
+        if (currentResolutionIndex >= 0)
+        {
+            resolutionDropdown.value = currentResolutionIndex;
+        }
         
         resolutionDropdown.RefreshShownValue();
     }

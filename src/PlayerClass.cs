@@ -45,6 +45,7 @@ public class PlayerClass : MonoBehaviour
     float hardLandingSpeed = 2f;
 
     string currentState;
+    string currentShadowState;
     float jumpTimeCounter;
     /// <summary>
     /// Jump force for the current jump; refilled from jumpForce only on touching "Ground", so it
@@ -392,7 +393,7 @@ public class PlayerClass : MonoBehaviour
             // For unknown reason, the blob/ball is sometimes "sticking" to the ground after landing, even if the velocity is != 0
             // A possible Unity bug?
             // This forces the ball to "Bounce" after each collision with the ground and completely fixes the sticky collision issue
-            Physics.bounceThreshold = -1;
+            Physics2D.bounceThreshold = -1;
 
             // Check if player already landed on the ground  
             // If maximum jump height was reached, a hard landing event "hard_landing" will be played instead of "soft_landing"
@@ -461,14 +462,22 @@ public class PlayerClass : MonoBehaviour
     /** Method to communicate which clip should be played */
     private void ChangeAnimationState(Animator animationController, string newState)
     {
-        // Stop the same animation from interrupting itself
-        if (currentState == newState) return;
+        // Stop the same animation from interrupting itself; the player and its shadow each keep
+        // their own state
+        if ((animationController == animator ? currentState : currentShadowState) == newState) return;
 
         // Start playing specific animation
         animationController.Play(newState);
 
         // Reassign the current state
-        currentState = newState;
+        if (animationController == animator)
+        {
+            currentState = newState;
+        }
+        else
+        {
+            currentShadowState = newState;
+        }
     }
 
     /** Method to communicate that landing is complete */

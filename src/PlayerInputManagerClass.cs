@@ -153,8 +153,8 @@ public class PlayerInputManagerClass : MonoBehaviour
 
         GameObject[] playerObj = GameObject.FindGameObjectsWithTag("Player");
 
-        // Position and team follow the order returned by FindGameObjectsWithTag, so index 0 is
-        // treated as player 1.
+        // The number of players found decides the place and team of the one who joined; the order
+        // returned by FindGameObjectsWithTag is not fixed, so the joined player is taken from input.
         switch (playerObj.Length)
         {
             case 1:
@@ -166,9 +166,9 @@ public class PlayerInputManagerClass : MonoBehaviour
                 Debug.Log("PlayerClass: Player 1 joined the game");
                 break;
             case 2:
-                playerObj[1].GetComponent<Rigidbody2D>().transform.position = defaultPosition.Player_2;
-                playerObj[1].GetComponent<PlayerData>().ID = 2;
-                gameStats.GetComponent<GameStatistics>().getTeam(2).addPlayer(playerObj[1].GetComponent<PlayerData>());
+                input.GetComponent<Rigidbody2D>().transform.position = defaultPosition.Player_2;
+                input.GetComponent<PlayerData>().ID = 2;
+                gameStats.GetComponent<GameStatistics>().getTeam(2).addPlayer(input.GetComponent<PlayerData>());
                 controlHelper.enabled = false;
 
                 Debug.Log("PlayerClass: Player 2 joined the game");
@@ -195,8 +195,9 @@ public class PlayerInputManagerClass : MonoBehaviour
                 playerObj[0].GetComponent<Rigidbody2D>().transform.position = defaultPosition.Player_1;
                 break;
             case 2:
-                playerObj[0].GetComponent<Rigidbody2D>().transform.position = defaultPosition.Player_1;
-                playerObj[1].GetComponent<Rigidbody2D>().transform.position = defaultPosition.Player_2;
+                // The search order is not fixed, so each player goes back to the place of its ID.
+                playerObj[0].GetComponent<Rigidbody2D>().transform.position = playerObj[0].GetComponent<PlayerData>().ID == 2 ? defaultPosition.Player_2 : defaultPosition.Player_1;
+                playerObj[1].GetComponent<Rigidbody2D>().transform.position = playerObj[1].GetComponent<PlayerData>().ID == 2 ? defaultPosition.Player_2 : defaultPosition.Player_1;
                 break;
             default: break;
         }

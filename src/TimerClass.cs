@@ -82,6 +82,7 @@ public class TimerClass : MonoBehaviour
             !countdown.Contains("s") &&
             countdown.Contains(":") &&
             countdown.Split(':').Length == 2 &&
+            countdown.Split(':').All(part => part.Length > 0) &&
             countdown.Split(':')[0].All(char.IsDigit) &&
             countdown.Split(':')[1].All(char.IsDigit))
         {

@@ -63,6 +63,8 @@ namespace UnityEngine
             }
         }
 
+        public static float bounceThreshold { get; set; }
+
         public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2)
         {
             return ignored.Contains(Pair(collider1, collider2));
@@ -73,10 +75,5 @@ namespace UnityEngine
             int first = a.GetInstanceID(), second = b.GetInstanceID();
             return first < second ? (first, second) : (second, first);
         }
-    }
-
-    public static class Physics
-    {
-        public static float bounceThreshold { get; set; } = 2f;
     }
 }

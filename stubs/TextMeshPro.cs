@@ -1,7 +1,8 @@
 // Stand-in for TextMesh Pro (TMPro): a text holds what it shows; a dropdown holds its options and
-// the selected index. Called members only.
+// the selected index, and tells its listeners of a change. Called members only.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -18,6 +19,8 @@ namespace TMPro
 
     public class TMP_Dropdown : MonoBehaviour
     {
+        int selected;
+
         public class OptionData
         {
             public OptionData(string text)
@@ -30,8 +33,22 @@ namespace TMPro
 
         public List<OptionData> options { get; } = new List<OptionData>();
 
-        /// <summary>The selected option; -1 selects none.</summary>
-        public int value { get; set; }
+        public UnityEvent<int> onValueChanged { get; } = new UnityEvent<int>();
+
+        /// <summary>The selected option. A value outside the options selects the nearest one; a value
+        /// other than the selected one calls onValueChanged.</summary>
+        public int value
+        {
+            get => selected;
+            set
+            {
+                if (value != selected)
+                {
+                    selected = System.Math.Max(0, System.Math.Min(value, options.Count - 1));
+                    onValueChanged.Invoke(selected);
+                }
+            }
+        }
 
         /// <summary>Nothing to redraw: the host shows value and options as they are.</summary>
         public void RefreshShownValue()

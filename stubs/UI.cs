@@ -17,15 +17,26 @@ namespace UnityEngine.UI
     {
     }
 
+    /// <summary>A change of the value, or a raised minimum that moves it, calls onValueChanged.</summary>
     public class Slider : MonoBehaviour
     {
         float current, minimum;
+
+        public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
 
         /// <summary>Never below minValue.</summary>
         public float value
         {
             get => current;
-            set => current = System.Math.Max(value, minimum);
+            set
+            {
+                float clamped = System.Math.Max(value, minimum);
+                if (clamped != current)
+                {
+                    current = clamped;
+                    onValueChanged.Invoke(current);
+                }
+            }
         }
 
         public float minValue
@@ -34,7 +45,7 @@ namespace UnityEngine.UI
             set
             {
                 minimum = value;
-                current = System.Math.Max(current, minimum);
+                this.value = current;
             }
         }
     }

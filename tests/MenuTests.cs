@@ -107,6 +107,22 @@ public class MenuTests : Game
         Assert.Equal(1f, PlayerPrefs.GetFloat("xAxisSensitivity"));
         Assert.Equal(0.125f, PlayerPrefs.GetFloat("xAxisDeadZone"));
         Assert.Equal(125f, Get<Slider>("XAxisDeadZoneSlider").minValue);
+
+        // A stored dead zone above the minimum stays when the options open again.
+        PlayerPrefs.SetFloat("xAxisDeadZone", 0.3f);
+        Load("Menu-Demo");
+        OpenOptions();
+        Assert.Equal(0.3f, PlayerPrefs.GetFloat("xAxisDeadZone"));
+        Assert.Equal(300f, Get<Slider>("XAxisDeadZoneSlider").value, 3);
+    }
+
+    [Fact]
+    public void OptionsKeepACurrentResolutionOutsideTheList()
+    {
+        Screen.SetResolution(1280, 1024, true, 60);
+        Load("Menu-Demo");
+        OpenOptions();
+        Assert.Equal("1280 x 1024 @ 60Hz", Screen.currentResolution.ToString());
     }
 
     [Fact]
