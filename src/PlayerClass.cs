@@ -491,8 +491,8 @@ public class PlayerClass : MonoBehaviour
     private float CalculatingDeadZoneValue(float value)
     {
         // Sensitivity is read from preferences on every physics step, so changes take effect at
-        // once.
-        var playerPrefSensitivityValue = PlayerPrefs.GetFloat("xAxisSensitivity");
+        // once; until the options menu stores one, the value is kept as it is.
+        var playerPrefSensitivityValue = PlayerPrefs.GetFloat("xAxisSensitivity", 1f);
 
         // Values inside plus or minus the dead zone become 0. With a dead zone of 0.2 and
         // sensitivity 1.5, an input of 0.5 becomes 0.75 and 0.8 becomes 1.2, which is clamped to

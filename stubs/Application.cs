@@ -98,7 +98,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => values[key] = value;
         public static int GetInt(string key) => Get(key, 0);
         public static void SetFloat(string key, float value) => values[key] = value;
-        public static float GetFloat(string key) => Get(key, 0f);
+        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static void SetString(string key, string value) => values[key] = value;
         public static string GetString(string key) => Get(key, "");
         public static void DeleteAll() => values.Clear();

@@ -43,12 +43,14 @@ public class PlayerTests : Game
     [Fact]
     public void MoveAppliesTheSensitivityOnceAndJumpRisesWhileHeld()
     {
-        PlayerPrefs.SetFloat("xAxisSensitivity", 1.5f);
         PlayerPrefs.SetFloat("xAxisDeadZone", 0.2f);
         var player = Join()[0];
         var body = player.GetComponent<Rigidbody2D>();
         body.velocity = new Vector2(0, 5);
         Send(player, "onMove", 0.5f);
+        Engine.Step();
+        Assert.Equal(0.5f * 22.67f, body.velocity.x, 3);
+        PlayerPrefs.SetFloat("xAxisSensitivity", 1.5f);
         Engine.Step(3);
         Assert.Equal(0.75f * 22.67f, body.velocity.x, 3);
         Assert.Equal(5f, body.velocity.y);
