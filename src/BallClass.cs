@@ -212,7 +212,7 @@ public class BallClass : MonoBehaviour
 
             playTheBallCoroutine = StartCoroutine(StartPlayTheBallCoroutine());
 
-            rb.velocity = new Vector2(0f, 0f);
+            rb.velocity = Vector2.zero;
             rb.freezeRotation = true;
 
             // Served from the side opposite the landing: landing at x > 0 puts the ball left. At x
@@ -226,7 +226,7 @@ public class BallClass : MonoBehaviour
                 rb.transform.position = rightSideBallPosition;
             }
             
-            transform.rotation = Quaternion.Euler(new Vector3(0, 0, 0));
+            transform.rotation = Quaternion.identity;
             rb.freezeRotation = false;
 
             // Also clears any team-wide ignore left by the three-touch rule.
@@ -325,10 +325,10 @@ public class BallClass : MonoBehaviour
         lastPlayingTeamId = 0;
         AddGravity(false);
 
-        rb.velocity = new Vector2(0, 0);
+        rb.velocity = Vector2.zero;
         rb.freezeRotation = true;
         rb.transform.position = startPosition;
-        transform.rotation = Quaternion.Euler(new Vector3(0, 0, 0));
+        transform.rotation = Quaternion.identity;
         rb.freezeRotation = false;
         IgnoreCollissionWithAllPlayers(false);
         onGroundImpacts = 0;

@@ -46,7 +46,7 @@ public class BallGhostEffectClass : MonoBehaviour
             sr.color = invisibleColor;
         }
 
-        _ghost.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 0));
+        _ghost.transform.rotation = Quaternion.identity;
         tempPosition = _ghost.transform.parent.position + Offset;
         // Pinned to Offset.y (33), just below the show threshold, whatever the ball's height.
         tempPosition.y = Offset.y;

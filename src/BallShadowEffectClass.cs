@@ -40,7 +40,7 @@ public class BallShadowEffectClass : MonoBehaviour
         SpriteRenderer renderer = GetComponent<SpriteRenderer>();
 
         _shadow.transform.localPosition = Offset;
-        _shadow.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 0));
+        _shadow.transform.rotation = Quaternion.identity;
         shadowPosition = _shadow.transform.parent.position;
 
         shadowPosition.x = shadowPosition.x + (shadowPosition.y / shadowFloatingFactor.x);

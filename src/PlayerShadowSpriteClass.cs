@@ -25,7 +25,7 @@ public class PlayerShadowSpriteClass : MonoBehaviour
     {
         // Reset to the offset each frame before the world position below is recomputed.
         _shadow_transform.localPosition = Offset;
-        _shadow_transform.rotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, 0.0f));
+        _shadow_transform.rotation = Quaternion.identity;
         
         shadowPosition = _shadow_transform.parent.position;
 

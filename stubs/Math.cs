@@ -53,20 +53,6 @@ namespace UnityEngine
         }
 
         public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
-
-        /// <summary>Degrees about z, then x, then y.</summary>
-        public static Quaternion Euler(Vector3 euler)
-        {
-            double half = Math.PI / 360.0;
-            double cx = Math.Cos(euler.x * half), sx = Math.Sin(euler.x * half);
-            double cy = Math.Cos(euler.y * half), sy = Math.Sin(euler.y * half);
-            double cz = Math.Cos(euler.z * half), sz = Math.Sin(euler.z * half);
-            return new Quaternion(
-                (float)(cy * sx * cz + sy * cx * sz),
-                (float)(sy * cx * cz - cy * sx * sz),
-                (float)(cy * cx * sz - sy * sx * cz),
-                (float)(cy * cx * cz + sy * sx * sz));
-        }
     }
 
     /// <summary>Components from 0 to 1.</summary>
