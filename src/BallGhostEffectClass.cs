@@ -36,8 +36,6 @@ public class BallGhostEffectClass : MonoBehaviour
 
     void LateUpdate()
     {
-        renderer = GetComponent<SpriteRenderer>();
-        
         if (_ghost.transform.parent.position.y > 34)
         {
             sr.color = defaultColor;

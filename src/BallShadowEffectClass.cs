@@ -37,8 +37,6 @@ public class BallShadowEffectClass : MonoBehaviour
 
     void LateUpdate()
     {
-        SpriteRenderer renderer = GetComponent<SpriteRenderer>();
-
         _shadow.transform.localPosition = Offset;
         _shadow.transform.rotation = Quaternion.identity;
         shadowPosition = _shadow.transform.parent.position;
