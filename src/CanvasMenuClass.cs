@@ -118,14 +118,14 @@ public class CanvasMenuClass : MonoBehaviour
         );
 
         //2: Extract width
-        setResolution.width = int.Parse(sResolution.Split(char.Parse("x"))[0]);
+        setResolution.width = int.Parse(sResolution.Split('x')[0]);
 
         //3: Extract height
-        setResolution.height = int.Parse(sResolution.Split(char.Parse("x"))[1].Split(char.Parse("@"))[0]);
+        setResolution.height = int.Parse(sResolution.Split('x')[1].Split('@')[0]);
 
         //4: Extract refresh rate and remove Hz
-        setResolution.refreshRate = int.Parse(sResolution.Split(char.Parse("@"))[1]
-            .Remove(sResolution.Split(char.Parse("@"))[1].Length - 2)
+        setResolution.refreshRate = int.Parse(sResolution.Split('@')[1]
+            .Remove(sResolution.Split('@')[1].Length - 2)
         );
 
         sResolution = null;
