@@ -51,7 +51,7 @@ public class PlayerClass : MonoBehaviour
     /// Jump force for the current jump; refilled from jumpForce only on touching "Ground", so it
     /// starts at zero until the first ground contact.
     /// </summary>
-    float tjumpForce;
+    float currentJumpForce;
     /// <summary>
     /// Highest y reached since the last hard landing; it is reset only when a hard landing fires,
     /// never after a soft one.
@@ -354,7 +354,7 @@ public class PlayerClass : MonoBehaviour
 
         // Replaces velocity, so any horizontal speed is zeroed until the next FixedUpdate sets it
         // again.
-        rb.velocity = Vector2.up * tjumpForce;
+        rb.velocity = Vector2.up * currentJumpForce;
         bIsOnGround = false;
     }
 
@@ -368,11 +368,11 @@ public class PlayerClass : MonoBehaviour
         {
             PlayRunAnimationWhileJumpingFix();
 
-            rb.velocity = Vector2.up * tjumpForce;
+            rb.velocity = Vector2.up * currentJumpForce;
             jumpTimeCounter -= Time.deltaTime;
-            // tjumpForce keeps shrinking over consecutive jumps until the next ground contact
+            // currentJumpForce keeps shrinking over consecutive jumps until the next ground contact
             // refills it.
-            tjumpForce -= Time.deltaTime * jumpForceReductionFactor;
+            currentJumpForce -= Time.deltaTime * jumpForceReductionFactor;
         }
         else
         {
@@ -388,7 +388,7 @@ public class PlayerClass : MonoBehaviour
             bIsJumping = false;
             bIsOnGround = true;
             // Refill jump force here so every jump starts from the full value.
-            tjumpForce = jumpForce;
+            currentJumpForce = jumpForce;
 
             // For unknown reason, the blob/ball is sometimes "sticking" to the ground after landing, even if the velocity is != 0
             // A possible Unity bug?

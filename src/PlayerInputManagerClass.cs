@@ -128,9 +128,7 @@ public class PlayerInputManagerClass : MonoBehaviour
     {
         // The count is taken before the new player exists: 0 gives the blue look, 1 the pink one,
         // and more keep the last look.
-        var obsPlayerObjLength = GameObject.FindGameObjectsWithTag("Player").Length;
-
-        switch (obsPlayerObjLength)
+        switch (GameObject.FindGameObjectsWithTag("Player").Length)
         {
             case 0:
                 playerPrefab.GetComponent<SpriteRenderer>().sprite = Resources.LoadAll<Sprite>("Characters/Blobs/blue/_blob_blue")[0];
